@@ -1,13 +1,8 @@
-using DTOs.Workflow;
-using EntityModel.ConfigurationEntities;
-using EntityModel.Workflow;
+using DAL.Workflow.ApplicationContext;
 using DAL.Workflow.IRepositories;
-using EntityModel.Configuration;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using SharedKernel.Global;
-using SharedKernel.Workflow;
-using Sheryan;
 using SST.ExtensionMethods;
 using System;
 using System.Transactions;
@@ -17,7 +12,7 @@ namespace DAL.Workflow.Repositories
     public partial class SyncWithPayRollRepo : ISyncWithPayRollRepo, IDisposable
     {
         #region Members
-
+        private WorkflowContext _context;
         #endregion
         #region Classes
         /// <summary>

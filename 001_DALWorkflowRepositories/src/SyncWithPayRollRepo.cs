@@ -3,6 +3,7 @@ using Dapper;
 using DALTATO.Dapper;
 using SharedKernel.Global.Helper;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -257,6 +258,7 @@ namespace DAL.Workflow.Repositories
                     // The history row records whether documentation was required, mirroring the
                     // config flag.
                     result1.DocumentationDone = TransferContractAfterDocumented == true ? true : false;
+                    result1.MDT = request.MDT;
 
                     string SQLContractsRenewal = @"INSERT INTO dbo.ContractsRenewal
                                     (Serial, EmployeeCode, ContractCodeOld, ContractDateOld, ContractExpireDateOld,
@@ -324,6 +326,11 @@ namespace DAL.Workflow.Repositories
                 sql.AppendLine($" and WF_MasterRequests.MasterRequestCode={requestId} ");
 
             var requests = DapperDataLayer.Query<MonthlyEffectsRequestModel>(connectionString, sql.ToString()).ToList();
+            SyncMonthlyEffectsRequests(connectionString, payrollConnectionString, requests);
+        }
+
+        private void SyncMonthlyEffectsRequests(string connectionString, string payrollConnectionString, List<MonthlyEffectsRequestModel> requests)
+        {
             if (requests.Count == 0) return;
 
             bool isWebTransaction = GetIsWebTransaction(connectionString);
@@ -362,6 +369,249 @@ namespace DAL.Workflow.Repositories
                 }
                 UpdateMasterRequestIsSync(connectionString, request.MasterRequestCode);
             }
+        }
+
+        private const string MonthlyEffectsColumns = "BandCode,CalculatedByCode,Amount,IsFixed as IsFixedType,ClosingNumber,CurrencyCode";
+        private const string OverTimeColumns = "TimeFrom,TimeTo,MinutesCount,OvertimeTypeCode,RequestReason";
+
+        /// <summary>
+        /// The approved, unsynced and uncancelled plain requests of one type joined to their detail
+        /// table; requestId > 0 narrows them to that request.
+        /// </summary>
+        private static List<T> GetApprovedRequests<T>(string connectionString, int requestType, string detailTable, string detailColumns, long requestId)
+        {
+            var sql = new StringBuilder();
+            sql.AppendLine($" SELECT WF_MasterRequests.MasterRequestCode,EmployeeCode,RequestDate,RequestDateHijri,{detailColumns}");
+            sql.AppendLine(" FROM dbo.WF_MasterRequests  ");
+            sql.AppendLine($" inner join dbo.{detailTable} on {detailTable}.MasterRequestCode=WF_MasterRequests.MasterRequestCode  ");
+            sql.AppendLine("  where  DepartmentApproval=1  and MainType=0  and WF_MasterRequests.IsSynced=0 and  (Canceled is null or Canceled=0)");
+            sql.AppendLine("  and CancelRequestNumber is null and WF_MasterRequests.RequestTypeCode=@RequestType ");
+            if (requestId > 0)
+                sql.AppendLine(" and WF_MasterRequests.MasterRequestCode=@RequestId ");
+
+            return DapperDataLayer.Query<T>(connectionString, sql.ToString(), new { RequestType = requestType, RequestId = requestId }).ToList();
+        }
+
+        /// <summary>
+        /// Writes each request to payroll in its own scope; the scope completes and the request is
+        /// marked synced only when save wrote a row.
+        /// </summary>
+        private static void SyncEachRequest<T>(string connectionString, string payrollConnectionString, List<T> requests, Func<T, long> masterRequestCode, Func<T, IDbConnection, int> save)
+        {
+            foreach (var request in requests)
+            {
+                using (var transScope = new TransactionScope(TransactionScopeOption.Required))
+                using (var db = new SqlConnection(payrollConnectionString))
+                {
+                    if (save(request, db) == 0)
+                        continue;
+
+                    transScope.Complete();
+                }
+                UpdateMasterRequestIsSync(connectionString, masterRequestCode(request));
+            }
+        }
+
+        /// <summary>
+        /// payrollSql takes the request's columns by name, @MDT, and the next @Serial of
+        /// serialTable when one is given.
+        /// </summary>
+        private void SyncRecordRequests(string connectionString, string payrollConnectionString, long requestId, int requestType, string detailTable, string detailColumns, string serialTable, string payrollSql)
+        {
+            var requests = GetApprovedRequests<RecordRequestModel>(connectionString, requestType, detailTable, detailColumns, requestId);
+            SyncEachRequest(connectionString, payrollConnectionString, requests, request => request.MasterRequestCode, (request, db) =>
+            {
+                request.MDT = DateTime.Now;
+                if (serialTable != null)
+                    request.Serial = GetNextSerial(db, serialTable);
+                return db.Execute(payrollSql, request);
+            });
+        }
+
+        private void SyncMoneyRequests(string connectionString, string payrollConnectionString, int requestType, string detailTable, long requestId)
+        {
+            var requests = GetApprovedRequests<MonthlyEffectsRequestModel>(connectionString, requestType, detailTable, MonthlyEffectsColumns, requestId);
+            SyncMonthlyEffectsRequests(connectionString, payrollConnectionString, requests);
+        }
+
+        private static void UpdateMasterRequestIsSync(string connectionString, long masterRequestCode)
+        {
+            using (var db = new SqlConnection(connectionString))
+                db.Execute("UPDATE dbo.WF_MasterRequests SET IsSynced=1 WHERE MasterRequestCode=@MasterRequestCode",
+                    new { MasterRequestCode = masterRequestCode });
+        }
+
+        private void SaveBudgetRequest(long requestId, string connectionString, string payrollConnectionString)
+        {
+            SyncMoneyRequests(connectionString, payrollConnectionString, MainRequestType.Budget, "WF_BudgetRequests", requestId);
+        }
+
+        /// <summary>
+        /// Reverses the web transaction of the budget request that names this cancel request in its
+        /// CancelRequestNumber.
+        /// </summary>
+        private void CancelBudgetRequest(long requestId, string connectionString, string payrollConnectionString)
+        {
+            var cancelledRequestCode = DapperDataLayer.Query<long>(connectionString, @"
+        SELECT R.MasterRequestCode
+        FROM dbo.WF_MasterRequests R
+        inner join dbo.WF_MasterRequests C on C.MasterRequestCode = R.CancelRequestNumber
+        WHERE C.MasterRequestCode = @RequestId AND C.DepartmentApproval = 1 AND C.IsSynced = 0",
+                new { RequestId = requestId }).FirstOrDefault();
+            if (cancelledRequestCode == 0) return;
+
+            using (var transScope = new TransactionScope(TransactionScopeOption.Required))
+            using (var db = new SqlConnection(payrollConnectionString))
+            {
+                var webTransaction = db.Query<WebTransactionInfo>(
+                    "SELECT Serial, Amount FROM dbo.WebTransactions WHERE WebLinkSerial = @WebLinkSerial",
+                    new { WebLinkSerial = cancelledRequestCode }).FirstOrDefault();
+                if (webTransaction == null) return;
+
+                var rows = db.Execute(@"
+        INSERT INTO dbo.WebTransactions 
+        (Serial, EmployeeCode, PYear, Period, Amount, BandCode, PayWay, LinkSerial, 
+         TransactionDate, Comment, AddBy, CalculateType, MDT, WebLinkSerial, 
+         SpecialCostCenter, CalculateNumber, LinkType, CurrencyCode, CurrencyAmount)
+        SELECT @Serial, EmployeeCode, PYear, Period, @Amount, BandCode, PayWay, Serial, 
+         TransactionDate, Comment, AddBy, CalculateType, @MDT, @WebLinkSerial, 
+         SpecialCostCenter, CalculateNumber, LinkType, CurrencyCode, CurrencyAmount
+        FROM dbo.WebTransactions WHERE Serial = @LinkSerial",
+                    new
+                    {
+                        Serial = GetNextSerial(db, "WebTransactions"),
+                        Amount = -webTransaction.Amount,
+                        MDT = DateTime.Now,
+                        WebLinkSerial = requestId,
+                        LinkSerial = webTransaction.Serial
+                    });
+                if (rows == 0) return;
+
+                transScope.Complete();
+            }
+            UpdateMasterRequestIsSync(connectionString, requestId);
+        }
+
+        private void SaveSocialCareRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            if (mainType != (byte)MainRequestMainType.Request) return;
+            SyncMoneyRequests(connectionString, payrollConnectionString, MainRequestType.SocialCare, "WF_SocialCareRequests", requestId);
+        }
+
+        private void SyncOverTimeFinalRequestWithPayRoll(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            if (mainType != (byte)MainRequestMainType.Request) return;
+            SyncMoneyRequests(connectionString, payrollConnectionString, MainRequestType.OverTimeFinal, "WF_OverTimeFinalRequests", requestId);
+        }
+
+        private void SyncCompensationRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            SyncMoneyRequests(connectionString, payrollConnectionString, MainRequestType.Compensation, "WF_CompensationRequests", requestId);
+        }
+
+        private void SyncCompensationFinalRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            SyncMoneyRequests(connectionString, payrollConnectionString, MainRequestType.CompensationFinal, "WF_CompensationFinalRequests", requestId);
+        }
+
+        private void SyncPenaltyRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            SyncMoneyRequests(connectionString, payrollConnectionString, MainRequestType.Penalty, "WF_PenaltyRequests", requestId);
+        }
+
+        private void SyncAirTicketRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            SyncMoneyRequests(connectionString, payrollConnectionString, MainRequestType.AirTicket, "WF_AirTicketRequests", requestId);
+        }
+
+        private void SaveBackToWorkRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            if (mainType != (byte)MainRequestMainType.Request) return;
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.BackToWork, "WF_BackToWorkRequests", "BackToWorkDate", null,
+                "UPDATE dbo.Employees SET BackToWorkDate = @BackToWorkDate, MDT = @MDT WHERE EmployeeCode = @EmployeeCode");
+        }
+
+        private void SaveAssignmentRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            if (mainType != (byte)MainRequestMainType.Request) return;
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.Assignment, "WF_AssignmentRequests", "SectionCode,FromDate,ToDate", "Assignments", @"
+        INSERT INTO dbo.Assignments (Serial, EmployeeCode, SectionCode, FromDate, ToDate, WebLinkSerial, MDT)
+        VALUES (@Serial, @EmployeeCode, @SectionCode, @FromDate, @ToDate, @MasterRequestCode, @MDT)");
+        }
+
+        private void SaveTransferRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            if (mainType != (byte)MainRequestMainType.Request) return;
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.Transfer, "WF_TransferRequests", "SectionCode", null,
+                "UPDATE dbo.Employees SET SectionCode = @SectionCode, MDT = @MDT WHERE EmployeeCode = @EmployeeCode");
+        }
+
+        private void SyncPermissionRequestWithPayRoll(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            if (mainType != (byte)MainRequestMainType.Request) return;
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.Permission, "WF_PermissionRequests", "TimeFrom,TimeTo,MinutesCount", "Permissions", @"
+        INSERT INTO dbo.Permissions (Serial, EmployeeCode, PermissionDate, TimeFrom, TimeTo, MinutesCount, WebLinkSerial, MDT)
+        VALUES (@Serial, @EmployeeCode, @RequestDate, @TimeFrom, @TimeTo, @MinutesCount, @MasterRequestCode, @MDT)");
+        }
+
+        private void SyncVacationRequestWithPayRoll(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            if (mainType != (byte)MainRequestMainType.Request) return;
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.VacationRequest, "WF_VacationRequests", "VacationTypeCode,FromDate,ToDate", "Vacations", @"
+        INSERT INTO dbo.Vacations (Serial, EmployeeCode, VacationTypeCode, FromDate, ToDate, WebLinkSerial, MDT)
+        VALUES (@Serial, @EmployeeCode, @VacationTypeCode, @FromDate, @ToDate, @MasterRequestCode, @MDT)");
+        }
+
+        private void SyncOverTimeRequestWithPayRoll(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            if (mainType != (byte)MainRequestMainType.Request) return;
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.OverTime, "WF_OverTimeRequests", OverTimeColumns, "OverTime", @"
+        INSERT INTO dbo.OverTime (Serial, EmployeeCode, OverTimeDate, TimeFrom, TimeTo, MinutesCount, OvertimeTypeCode, WebLinkSerial, MDT)
+        VALUES (@Serial, @EmployeeCode, @RequestDate, @TimeFrom, @TimeTo, @MinutesCount, @OvertimeTypeCode, @MasterRequestCode, @MDT)");
+        }
+
+        private void SyncOverTimeSymphonyRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            var requests = GetApprovedRequests<OverTimeRequestModel>(connectionString, MainRequestType.OverTime, "WF_OverTimeRequests", OverTimeColumns, requestId);
+            SyncEachRequest(connectionString, payrollConnectionString, requests, request => request.MasterRequestCode, (request, db) =>
+            {
+                request.Serial = GetNextSerial(db, "OverTimeRequests");
+                request.RecordAddBy = "Web Request";
+                return SaveOverTimeSymphonyRequest(request, db);
+            });
+        }
+
+        private void SyncFingerPrintRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.FingerPrint, "WF_FingerPrintRequests", "TimeIn,TimeOut", "FingerPrints", @"
+        INSERT INTO dbo.FingerPrints (Serial, EmployeeCode, FingerPrintDate, TimeIn, TimeOut, WebLinkSerial, MDT)
+        VALUES (@Serial, @EmployeeCode, @RequestDate, @TimeIn, @TimeOut, @MasterRequestCode, @MDT)");
+        }
+
+        private void SyncLoanRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.Loan, "WF_LoanRequests", "LoanAmount,InstallmentsCount,StartDate", "Loans", @"
+        INSERT INTO dbo.Loans (Serial, EmployeeCode, LoanAmount, InstallmentsCount, StartDate, WebLinkSerial, MDT)
+        VALUES (@Serial, @EmployeeCode, @LoanAmount, @InstallmentsCount, @StartDate, @MasterRequestCode, @MDT)");
+        }
+
+        private void SyncPromotionRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.Promotion, "WF_PromotionRequests", "GradeCode", null,
+                "UPDATE dbo.Employees SET GradeCode = @GradeCode, MDT = @MDT WHERE EmployeeCode = @EmployeeCode");
+        }
+
+        private void SyncNewHireRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.NewHire, "WF_NewHireRequests", "EmployeeName,SectionCode,ContractCode", null, @"
+        INSERT INTO dbo.Employees (EmployeeCode, EmployeeName, SectionCode, ContractCode, HireDate, MDT)
+        VALUES (@EmployeeCode, @EmployeeName, @SectionCode, @ContractCode, @RequestDate, @MDT)");
+        }
+
+        private void SyncResignationRequestWithPayRoll(string connectionString, string payrollConnectionString, long requestId)
+        {
+            SyncRecordRequests(connectionString, payrollConnectionString, requestId, MainRequestType.Resignation, "WF_ResignationRequests", "LastWorkingDate", null,
+                "UPDATE dbo.Employees SET EndServiceDate = @LastWorkingDate, MDT = @MDT WHERE EmployeeCode = @EmployeeCode");
         }
 
         private static bool GetIsWebTransaction(string connectionString)
