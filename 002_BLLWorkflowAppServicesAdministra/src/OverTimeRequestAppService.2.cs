@@ -6,10 +6,9 @@ using AutoMapper;
 using BLL.Workflow._IAppServices;
 using BLL.Workflow._IAppServices.AdministrativeRequests;
 using DAL.Workflow;
+using DAL.Workflow.ApplicationContext;
 using Models.Workflow;
-using Models.Workflow.AdministrativeRequests;
 using Models.Workflow.AdministrativeRequests.Dto;
-using Models.Workflow.RequestsData;
 using SharedKernel.Global;
 using SST.ExtensionMethods.Paging;
 
@@ -21,6 +20,10 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
     ILogData,
     ISendMailData
     {
+        public OverTimeRequestAppService(WorkflowContext context) : base(context)
+        {
+        }
+
         /// <summary>
         /// Returns one page of overtime requests as grid rows. Filtering comes from IndexAll; this
         /// method only projects and pages.

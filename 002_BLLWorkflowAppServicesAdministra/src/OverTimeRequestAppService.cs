@@ -1,33 +1,21 @@
 using System;
 using System.Text.RegularExpressions;
-using SST.Dapper.DapperExtensions;
 using SST.ExtensionMethods.Paging;
 using BLL.Workflow._IAppServices;
 using BLL.Workflow._IAppServices.AdministrativeRequests;
 using System.Threading.Tasks;
-using SST.ExtensionMethods.Collections;
-using SST.Dapper;
 using AutoMapper;
-using SST.AspNetCore.AutoMapper;
 using System.Linq;
 using SST.ArchitectureBase;
 using Microsoft.EntityFrameworkCore;
 using System.Data;
 using Dapper;
-using SST.Encryption;
 using SST.Global;
-using SST.EasyMail;
-using SST.Razor;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.DependencyInjection;
-using DAL.Workflow.Tables.WordFlowDefinition.SystemTrackConfiguration;
-using DAL.Workflow.Tables.WordFlowDefinition;
-using DAL.Workflow.Tables.WordFlowDefinition.FlowSteps;
 using SST.ExtensionMethods;
-using Models.Workflow.PurchaseOrder.Dto;
 using DAL.Workflow.Tables.WorkFlow;
 using DAL.Workflow.Tables.WorkFlow.AdministrativeRequests;
-using Models.Workflow.AdministrativeRequests.RequestTypes;
 using Models.Workflow.AdministrativeRequests.Dto;
 using Models.Workflow;
 
@@ -66,7 +54,7 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
                                     RD.RequestLocationId, L.RequestLocationName,RD.NumberOfHours, RD.WithDelegation, RD.ApplicationRequestId, 
                                     DEF.DefinitionName, RD.BeginTime, RD.EndTime,RD.OverTimeDate,
                                     WR.RoleTypeEnum, WS.StatusEnum, WS.RequestNumber, WS.CurrentPositionId, WR.CurrentRelatedEntityId, WS.Id AS WorkFlowStatusDataId,  
-                                    RD.DefinitionId,WS.LastModifiedStatusDatTimeUtc,  COUNT(DISTINCT RD.ID) OVER()TOTALROWS  
+                                    RD.DefinitionId,WS.LastModifiedStatusDatTimeUtc,  COUNT(RD.ID) OVER()TOTALROWS  
                                     {{SystemUser}}
                                     FROM TableNames_Admin_Requests RD  JOIN TableNames_WorkFlow_InstanceStatusData WS ON WS.Id = RD.WorkFlowStatusDataId
                                     join TableNames_WorkFlow_DefinitionInstance DEF on DEF.Id=RD.DefinitionId
@@ -94,6 +82,8 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
                 query = query.Replace("{SystemUser.Join}", null);
 
             }
+            // Get binds no filter beyond the request type, so the marker for more is removed too.
+            query = query.Replace("{AND}", null);
 
 
             var Parameters = new
@@ -110,6 +100,19 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
             // The total comes from the first row. When the page is empty, for example when skip is
             // past the last row, FirstOrDefault gives a total of 0.
             return new PagingResult<OverTimeRequestGridDto>(data, data.Select(x => x.TotalRows).FirstOrDefault());
+        }
+
+        /// <summary>
+        /// The overtime requests within the filter's dates, in Id order.
+        /// </summary>
+        private Task<IQueryable<OverTimeRequest>> IndexAll(OverTimeRequestGridFilterDto model)
+        {
+            var query = Context.OverTimeRequests.AsNoTracking();
+            if (model.FromDate != null)
+                query = query.Where(x => x.FromDate >= model.FromDate);
+            if (model.ToDate != null)
+                query = query.Where(x => x.ToDate <= model.ToDate);
+            return Task.FromResult<IQueryable<OverTimeRequest>>(query.OrderBy(x => x.Id));
         }
     }
 }

@@ -1,0 +1,10 @@
+namespace BLL.Workflow._IAppServices
+{
+    public interface ILogData
+    {
+    }
+
+    public interface ISendMailData
+    {
+    }
+}
