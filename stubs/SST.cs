@@ -12,10 +12,6 @@ namespace SST.ExtensionMethods
 {
     public static class DisposableExtensions
     {
-        /// <summary>
-        /// Lets any value stand in a using statement; it is disposed at the end when it is
-        /// disposable.
-        /// </summary>
         public static IDisposable CreateDisposable<T>(this T value) => new Disposable(value as IDisposable);
 
         private class Disposable : IDisposable
@@ -47,9 +43,7 @@ namespace SST.ExtensionMethods.Paging
 
         public List<T> Data { get; }
 
-        /// <summary>
-        /// The count of every row that matched, not of this page.
-        /// </summary>
+        // Of every row that matched, not of this page.
         public int TotalCount { get; }
     }
 
@@ -82,10 +76,7 @@ namespace SST.Global
 
 namespace SST.ArchitectureBase
 {
-    /// <summary>
-    /// A repository on a context and a connection to the same database; disposing it closes the
-    /// connection and leaves the context to its owner.
-    /// </summary>
+    // Disposing it closes the connection and leaves the context to its owner.
     public class Repository<T> : IDisposable
     {
         private readonly IDbConnection _connection;
@@ -103,9 +94,7 @@ namespace SST.ArchitectureBase
 
     public static class AuthenticationExtensions
     {
-        /// <summary>
-        /// Sign-in is the host's: only a signed-in current principal passes.
-        /// </summary>
+        // Sign-in is the host's: only a signed-in current principal passes.
         public static void CheckAuthentication(this DbContext context)
         {
             if (Thread.CurrentPrincipal?.Identity?.IsAuthenticated != true)

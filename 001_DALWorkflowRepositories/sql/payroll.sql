@@ -4,24 +4,24 @@ CREATE SCHEMA IF NOT EXISTS dbo;
 CREATE FUNCTION dbo.isnull(anyelement, anyelement) RETURNS anyelement
     LANGUAGE sql IMMUTABLE AS 'SELECT coalesce($1, $2)';
 
-CREATE TABLE dbo.MainParameters (ParameterName varchar(100) PRIMARY KEY, ParameterValue int);
+CREATE TABLE dbo.MainParameters (ParameterName text PRIMARY KEY, ParameterValue int);
 
 CREATE TABLE dbo.Employees (
-    EmployeeCode int PRIMARY KEY, EmployeeName varchar(200), SectionCode int, GradeCode int,
-    ContractCode int, ContractDate timestamp, ContractExpireDate timestamp, ContractDateHijri varchar(10),
-    ContractExpireDateHijri varchar(10), HireDate timestamp, BackToWorkDate timestamp, EndServiceDate timestamp, MDT timestamp);
+    EmployeeCode int PRIMARY KEY, EmployeeName text, SectionCode int, GradeCode int,
+    ContractCode int, ContractDate timestamp, ContractExpireDate timestamp, ContractDateHijri text,
+    ContractExpireDateHijri text, HireDate timestamp, BackToWorkDate timestamp, EndServiceDate timestamp, MDT timestamp);
 
 CREATE TABLE dbo.ContractsRenewal (
     Serial int PRIMARY KEY, EmployeeCode int, ContractCodeOld int, ContractDateOld timestamp, ContractExpireDateOld timestamp,
     ContractCodeNew int, ContractDateNew timestamp, ContractExpireDateNew timestamp, MDT timestamp, DocumentationDone boolean);
 
 CREATE TABLE dbo.FixedTransaction (
-    Serial int PRIMARY KEY, EmployeeCode int, Amount double precision, BandCode int, PayWay smallint, Comment varchar(200),
-    AddBy varchar(50), CalculateType int, SpecialCostCenter int, MDT timestamp, CurrencyCode int);
+    Serial int PRIMARY KEY, EmployeeCode int, Amount double precision, BandCode int, PayWay smallint, Comment text,
+    AddBy text, CalculateType int, SpecialCostCenter int, MDT timestamp, CurrencyCode int);
 
 CREATE TABLE dbo.WebTransactions (
     Serial int PRIMARY KEY, EmployeeCode int, PYear smallint, Period smallint, Amount double precision, BandCode int,
-    PayWay smallint, LinkSerial int, TransactionDate timestamp, Comment varchar(200), AddBy varchar(50), CalculateType int,
+    PayWay smallint, LinkSerial int, TransactionDate timestamp, Comment text, AddBy text, CalculateType int,
     MDT timestamp, WebLinkSerial bigint, SpecialCostCenter int, CalculateNumber int, LinkType int, CurrencyCode int,
     CurrencyAmount double precision);
 
@@ -29,13 +29,13 @@ CREATE TABLE dbo.Transactions (LIKE dbo.WebTransactions INCLUDING ALL);
 ALTER TABLE dbo.Transactions DROP COLUMN LinkType;
 
 CREATE TABLE dbo.OverTimeRequests (
-    Serial int PRIMARY KEY, EmployeeCode int, RequestDate timestamp, RequestDateHijri varchar(10), RequestReason varchar(500),
-    MinutesCount int, RequesStatus int, StepNumber int, TrackCode int, RecordAddBy varchar(50), RecordAddDate timestamp,
-    RecordLastChangeBy varchar(50), RecordChangeDate timestamp, AddDateHijri varchar(10), Approved1 boolean,
-    Approved1UserFullName varchar(200), Approved1Date timestamp, Approved1DateHijri varchar(10), Approved1Comment varchar(500),
-    Approved2 boolean, Approved2UserFullName varchar(200), Approved2Date timestamp, Approved2DateHijri varchar(10),
-    Approved2Comment varchar(500), TimeFrom time, TimeTo time, OvertimeTypeCode int, MinutesCountAfterFactor int,
-    Cost numeric(18, 2), HoursCountAfterFactor numeric(18, 2), SectionCode int, SectionCodeRequest int);
+    Serial int PRIMARY KEY, EmployeeCode int, RequestDate timestamp, RequestDateHijri text, RequestReason text,
+    MinutesCount int, RequesStatus int, StepNumber int, TrackCode int, RecordAddBy text, RecordAddDate timestamp,
+    RecordLastChangeBy text, RecordChangeDate timestamp, AddDateHijri text, Approved1 boolean,
+    Approved1UserFullName text, Approved1Date timestamp, Approved1DateHijri text, Approved1Comment text,
+    Approved2 boolean, Approved2UserFullName text, Approved2Date timestamp, Approved2DateHijri text,
+    Approved2Comment text, TimeFrom time, TimeTo time, OvertimeTypeCode int, MinutesCountAfterFactor int,
+    Cost numeric, HoursCountAfterFactor numeric, SectionCode int, SectionCodeRequest int);
 
 CREATE TABLE dbo.Assignments (
     Serial int PRIMARY KEY, EmployeeCode int, SectionCode int, FromDate timestamp, ToDate timestamp, WebLinkSerial bigint, MDT timestamp);
@@ -51,5 +51,5 @@ CREATE TABLE dbo.OverTime (
 CREATE TABLE dbo.FingerPrints (
     Serial int PRIMARY KEY, EmployeeCode int, FingerPrintDate timestamp, TimeIn time, TimeOut time, WebLinkSerial bigint, MDT timestamp);
 CREATE TABLE dbo.Loans (
-    Serial int PRIMARY KEY, EmployeeCode int, LoanAmount numeric(18, 2), InstallmentsCount int, StartDate timestamp,
+    Serial int PRIMARY KEY, EmployeeCode int, LoanAmount numeric, InstallmentsCount int, StartDate timestamp,
     WebLinkSerial bigint, MDT timestamp);

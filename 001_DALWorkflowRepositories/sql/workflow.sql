@@ -1,14 +1,14 @@
 -- The workflow tables that the payroll sync reads. Flags that the SQL compares with =0/=1 are int.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
-CREATE TABLE dbo.ConfigParameter (ConfigKey varchar(100) PRIMARY KEY, ConfigValue varchar(100));
+CREATE TABLE dbo.ConfigParameter (ConfigKey text PRIMARY KEY, ConfigValue text);
 
 CREATE TABLE dbo.WF_SyncLogException (
     Id serial PRIMARY KEY, RequestTypeCode int, RequestId bigint, Exception text, CreationDate timestamp);
 
 CREATE TABLE dbo.WF_MasterRequests (
     MasterRequestCode bigint PRIMARY KEY, RequestTypeCode int NOT NULL, EmployeeCode int NOT NULL,
-    RequestDate timestamp NOT NULL, RequestDateHijri varchar(10), DepartmentApproval int NOT NULL DEFAULT 0,
+    RequestDate timestamp NOT NULL, RequestDateHijri text, DepartmentApproval int NOT NULL DEFAULT 0,
     MainType int NOT NULL DEFAULT 0, IsSynced int NOT NULL DEFAULT 0, Canceled int, CancelRequestNumber bigint);
 
 CREATE TABLE dbo.WF_RenewContractRequests (
@@ -17,7 +17,7 @@ CREATE TABLE dbo.WF_RenewContractRequests (
 
 -- Money requests: the time sheet's detail columns.
 CREATE TABLE dbo.WF_TimeSheetRequestDetail (
-    MasterRequestCode bigint NOT NULL, BandCode int NOT NULL, CalculatedByCode int NOT NULL, Amount numeric(18, 2) NOT NULL,
+    MasterRequestCode bigint NOT NULL, BandCode int NOT NULL, CalculatedByCode int NOT NULL, Amount numeric NOT NULL,
     IsFixed boolean NOT NULL DEFAULT false, ClosingNumber int NOT NULL DEFAULT 0, CurrencyCode smallint NOT NULL DEFAULT 0);
 CREATE TABLE dbo.WF_BudgetRequests (LIKE dbo.WF_TimeSheetRequestDetail INCLUDING DEFAULTS);
 CREATE TABLE dbo.WF_SocialCareRequests (LIKE dbo.WF_TimeSheetRequestDetail INCLUDING DEFAULTS);
@@ -34,9 +34,9 @@ CREATE TABLE dbo.WF_TransferRequests (MasterRequestCode bigint PRIMARY KEY, Sect
 CREATE TABLE dbo.WF_PermissionRequests (MasterRequestCode bigint PRIMARY KEY, TimeFrom time, TimeTo time, MinutesCount int);
 CREATE TABLE dbo.WF_VacationRequests (MasterRequestCode bigint PRIMARY KEY, VacationTypeCode int, FromDate timestamp, ToDate timestamp);
 CREATE TABLE dbo.WF_OverTimeRequests (
-    MasterRequestCode bigint PRIMARY KEY, TimeFrom time, TimeTo time, MinutesCount int, OvertimeTypeCode int, RequestReason varchar(500));
+    MasterRequestCode bigint PRIMARY KEY, TimeFrom time, TimeTo time, MinutesCount int, OvertimeTypeCode int, RequestReason text);
 CREATE TABLE dbo.WF_FingerPrintRequests (MasterRequestCode bigint PRIMARY KEY, TimeIn time, TimeOut time);
-CREATE TABLE dbo.WF_LoanRequests (MasterRequestCode bigint PRIMARY KEY, LoanAmount numeric(18, 2), InstallmentsCount int, StartDate timestamp);
+CREATE TABLE dbo.WF_LoanRequests (MasterRequestCode bigint PRIMARY KEY, LoanAmount numeric, InstallmentsCount int, StartDate timestamp);
 CREATE TABLE dbo.WF_PromotionRequests (MasterRequestCode bigint PRIMARY KEY, GradeCode int);
-CREATE TABLE dbo.WF_NewHireRequests (MasterRequestCode bigint PRIMARY KEY, EmployeeName varchar(200), SectionCode int, ContractCode int);
+CREATE TABLE dbo.WF_NewHireRequests (MasterRequestCode bigint PRIMARY KEY, EmployeeName text, SectionCode int, ContractCode int);
 CREATE TABLE dbo.WF_ResignationRequests (MasterRequestCode bigint PRIMARY KEY, LastWorkingDate timestamp);

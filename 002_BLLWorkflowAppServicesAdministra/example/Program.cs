@@ -1,7 +1,6 @@
 using System;
 using System.Security.Claims;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 using System.Threading;
 using BLL.Workflow.AppServices.AdministrativeRequests;
 using DAL.Workflow.ApplicationContext;
@@ -13,9 +12,8 @@ using Models.Workflow.AdministrativeRequests.Dto;
 using Npgsql;
 using SST.Global;
 
-// Usage: dotnet run -- get <requestTypeEnum> [sort] [dir] [skip] [take]
-//        dotnet run -- index [fromDate] [toDate] [skip] [take]
-// WF_DB: the workflow database; WF_USER: the signed-in user (empty: nobody); WF_APPLICATION: an ApplicationNameEnum name.
+// Usage: get <requestTypeEnum> [sort] [dir] [skip] [take] | index [fromDate] [toDate] [skip] [take]
+// Settings: WF_DB, WF_USER (the signed-in user; empty: nobody), WF_APPLICATION (an ApplicationNameEnum name).
 var workflowDb = Environment.GetEnvironmentVariable("WF_DB")
     ?? "Host=localhost;Username=workflow;Password=workflow;Database=workflow;Search Path=dbo";
 var user = Environment.GetEnvironmentVariable("WF_USER") ?? "admin";
@@ -26,7 +24,7 @@ GlobalSettings.ApplicationName = Enum.Parse<ApplicationNameEnum>(Environment.Get
 using var context = new WorkflowContext(new DbContextOptionsBuilder<WorkflowContext>().UseNpgsql(workflowDb).Options);
 try
 {
-    // The EF tables come from the model; they are made once, beside the schema files' tables.
+    // The EF tables come from the model and are made once, beside the schema files' tables.
     context.GetService<IRelationalDatabaseCreator>().CreateTables();
 }
 catch (PostgresException e) when (e.SqlState == PostgresErrorCodes.DuplicateTable)
@@ -44,7 +42,6 @@ var page = args[0] == "get"
         pagingParam = { Skip = int.Parse(Arg(3, "0")), Take = int.Parse(Arg(4, "20")) }
     });
 
-var json = new JsonSerializerOptions { DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingDefault };
 foreach (var row in page.Data)
-    Console.WriteLine(JsonSerializer.Serialize(row, json));
+    Console.WriteLine(JsonSerializer.Serialize(row));
 Console.WriteLine($"Total: {page.TotalCount}");

@@ -2,9 +2,6 @@ using System;
 
 namespace DAL.Workflow.Models
 {
-    /// <summary>
-    /// An employee's current contract and the ContractsRenewal history row made from it.
-    /// </summary>
     public class ContractDataModel
     {
         public int Serial { get; set; }

@@ -2,9 +2,6 @@ using System;
 
 namespace DAL.Workflow.Models
 {
-    /// <summary>
-    /// An overtime request as read from the workflow database; also the OverTimeRequests row.
-    /// </summary>
     public class OverTimeRequestModel
     {
         public long MasterRequestCode { get; set; }

@@ -2,9 +2,6 @@ using System;
 
 namespace DAL.Workflow.Models
 {
-    /// <summary>
-    /// One payroll row of FixedTransaction, WebTransactions or Transactions.
-    /// </summary>
     public class TransactionsModel
     {
         public int Serial { get; set; }
