@@ -58,11 +58,12 @@ namespace Workflow.Tests
         {
             Employee();
             Request(1, type, detailTable, detail, employeeCode: type == NewHire ? 101 : 100);
+            Request(2, type, detailTable, detail, employeeCode: type == NewHire ? 101 : 100);
 
             Db.Sync(type, 1);
 
             Assert.Equal(1, Count(check));
-            Assert.Equal(1, IsSynced(1));
+            Assert.Equal((1, 0), (IsSynced(1), IsSynced(2)));
         }
 
         [Theory]
