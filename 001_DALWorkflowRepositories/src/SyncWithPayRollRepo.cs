@@ -460,15 +460,14 @@ namespace DAL.Workflow.Repositories
                 new { RequestId = requestId }).FirstOrDefault();
             if (cancelledRequestCode == 0) return;
 
-            using (var transScope = new TransactionScope(TransactionScopeOption.Required))
-            using (var db = new SqlConnection(payrollConnectionString))
+            SyncEachRequest(connectionString, payrollConnectionString, new List<long> { requestId }, cancelRequestCode => cancelRequestCode, (cancelRequestCode, db) =>
             {
                 var webTransaction = db.Query<WebTransactionInfo>(
                     "SELECT Serial, Amount FROM dbo.WebTransactions WHERE WebLinkSerial = @WebLinkSerial",
                     new { WebLinkSerial = cancelledRequestCode }).FirstOrDefault();
-                if (webTransaction == null) return;
+                if (webTransaction == null) return 0;
 
-                var rows = db.Execute(@"
+                return db.Execute(@"
         INSERT INTO dbo.WebTransactions 
         (Serial, EmployeeCode, PYear, Period, Amount, BandCode, PayWay, LinkSerial, 
          TransactionDate, Comment, AddBy, CalculateType, MDT, WebLinkSerial, 
@@ -482,14 +481,10 @@ namespace DAL.Workflow.Repositories
                         Serial = GetNextSerial(db, "WebTransactions"),
                         Amount = -webTransaction.Amount,
                         MDT = DateTime.Now,
-                        WebLinkSerial = requestId,
+                        WebLinkSerial = cancelRequestCode,
                         LinkSerial = webTransaction.Serial
                     });
-                if (rows == 0) return;
-
-                transScope.Complete();
-            }
-            UpdateMasterRequestIsSync(connectionString, requestId);
+            });
         }
 
         private void SaveSocialCareRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
