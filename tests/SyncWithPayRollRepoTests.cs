@@ -91,6 +91,7 @@ namespace Workflow.Tests
 
         [Theory]
         [InlineData(true, 0, null, "2026-03-20", "FixedTransaction WHERE Amount = 150.5 AND PayWay = 1")]
+        [InlineData(true, 2, null, "2026-03-20", "FixedTransaction WHERE Amount = 150.5 AND CurrencyCode = 2")]
         [InlineData(false, 0, "True", "2026-03-20", "WebTransactions WHERE Amount = 150.5 AND LinkType = 164 AND Period = 3")]
         [InlineData(false, 2, null, "2026-03-20", "Transactions WHERE Amount = 0 AND CurrencyAmount = 150.5 AND CurrencyCode = 2")]
         [InlineData(false, 0, null, "2026-03-25", "Transactions WHERE Period = 4 AND PYear = 2026")]
@@ -172,7 +173,8 @@ namespace Workflow.Tests
         [Fact]
         public void AFailureIsLoggedInSyncLogException()
         {
-            // Without the employee's row the renewal can't read the current contract and throws.
+            // A setting that is neither True nor False can't be read, so the renewal throws.
+            Config("WF_TransferContractAfterDocumented", "maybe");
             Request(1, RenewContract, "WF_RenewContractRequests", RenewDetail);
 
             Db.Sync(RenewContract, 1);

@@ -248,9 +248,10 @@ namespace DAL.Workflow.Repositories
                     // The next serial is the current maximum plus one, e.g. max 41 gives 42 and an
                     // empty table gives 1.
                     int intSerial = db.Query<int>("SELECT  isnull(Max(Serial),0) from dbo.ContractsRenewal ").FirstOrDefault();
-                    // If the employee has no row in Employees, result1 is null and this line
-                    // throws; the outer catch logs it and the remaining requests in the list are
-                    // not processed.
+                    // An employee with no row in Employees has no contract to renew; the request
+                    // stays unsynced and the remaining requests go on.
+                    if (result1 == null)
+                        continue;
                     result1.Serial = intSerial + 1;
                     result1.ContractCodeNew = request.ContractCode;
                     result1.ContractDateNew = request.ContractFromDate;
@@ -648,6 +649,7 @@ namespace DAL.Workflow.Repositories
             // The serial is read and used on the same enlisted connection inside the caller's
             // transaction scope.
             trans.Serial = nextSerial;
+            trans.Amount = trans.Amount ?? trans.CurrencyAmount;
 
             // Insert
             var rows = db.Execute(@"
@@ -817,7 +819,7 @@ namespace DAL.Workflow.Repositories
             monthlyEffects.TransactionDate = timeSheetRequest.RequestDate;
             monthlyEffects.EmployeeCode = timeSheetRequest.EmployeeCode;
             // A non-zero currency fills only CurrencyAmount and leaves Amount unset; the
-            // fixed-transaction path inserts it like that.
+            // fixed-transaction path moves it into Amount, as that table has no CurrencyAmount.
             if(timeSheetRequest.CurrencyCode != 0)
                 monthlyEffects.CurrencyAmount = (double)timeSheetRequest.Amount;
             else

@@ -89,8 +89,8 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
             var Parameters = new
             {
                 search.RequestTypeEnum,
-                skip = (short)skip,
-                take = (short)take,
+                skip,
+                take,
             };
 
             TableNames table = new TableNames(true);
