@@ -244,14 +244,14 @@ namespace DAL.Workflow.Repositories
 
                     var result1 = db.Query<ContractDataModel>("SELECT EmployeeCode,ContractCode,ContractDate ContractFromDateOld,ContractExpireDate ContractToDateOld FROM dbo.Employees  where  EmployeeCode=@EmployeeCode  ",
                         new { EmployeeCode = request.EmployeeCode }).FirstOrDefault();
-
-                    // The next serial is the current maximum plus one, e.g. max 41 gives 42 and an
-                    // empty table gives 1.
-                    int intSerial = db.Query<int>("SELECT  isnull(Max(Serial),0) from dbo.ContractsRenewal ").FirstOrDefault();
                     // An employee with no row in Employees has no contract to renew; the request
                     // stays unsynced and the remaining requests go on.
                     if (result1 == null)
                         continue;
+
+                    // The next serial is the current maximum plus one, e.g. max 41 gives 42 and an
+                    // empty table gives 1.
+                    int intSerial = db.Query<int>("SELECT  isnull(Max(Serial),0) from dbo.ContractsRenewal ").FirstOrDefault();
                     result1.Serial = intSerial + 1;
                     result1.ContractCodeNew = request.ContractCode;
                     result1.ContractDateNew = request.ContractFromDate;
