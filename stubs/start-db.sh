@@ -18,7 +18,7 @@ for db in workflow payroll; do
 done
 
 load() { PGPASSWORD=$password psql -v ON_ERROR_STOP=1 -q -h localhost -U "$role" -d "$1" -f "$2"; }
-load workflow "$top/001_DALWorkflowRepositories/sql/workflow.sql"
-load workflow "$top/002_BLLWorkflowAppServicesAdministra/sql/workflow.sql"
-load payroll "$top/001_DALWorkflowRepositories/sql/payroll.sql"
+load workflow "$top/DAL.Workflow.Repositories/sql/workflow.sql"
+load workflow "$top/BLL.Workflow.AppServices.AdministrativeRequests/sql/workflow.sql"
+load payroll "$top/DAL.Workflow.Repositories/sql/payroll.sql"
 echo "workflow and payroll databases ready on localhost for role $role"
