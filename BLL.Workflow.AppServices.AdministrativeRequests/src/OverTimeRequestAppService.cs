@@ -72,8 +72,8 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
             {
                 // The leading comma is needed because this column follows TOTALROWS in the select
                 // list.
-                query = query.Replace("{SystemUser}", $@",Sys.UserName as CreatedByUserName");
-                query = query.Replace("{SystemUser.Join}", $@"JOIN [TableNames_Systems_SystemsUsers] Sys on Sys.Id=RD.CreatedByUserId");
+                query = query.Replace("{SystemUser}", @",Sys.UserName as CreatedByUserName");
+                query = query.Replace("{SystemUser.Join}", @"JOIN [TableNames_Systems_SystemsUsers] Sys on Sys.Id=RD.CreatedByUserId");
             }
             else
             {

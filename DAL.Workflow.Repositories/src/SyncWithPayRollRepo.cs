@@ -121,7 +121,7 @@ namespace DAL.Workflow.Repositories
                         var query = " Select ConfigValue from ConfigParameter where configkey=" + "'" +
                                     Convert.ToString(ConfigParametersKeys.WFOvertimeTable) + "'";
 
-                        var res = DapperDataLayer.Query<string>(connectionString, query.ToString()).FirstOrDefault();
+                        var res = DapperDataLayer.Query<string>(connectionString, query).FirstOrDefault();
                         if (res == "1")
                         {
                             SyncOverTimeRequestWithPayRoll(connectionString, payrollConnectionString, mainType, requestId);
@@ -167,7 +167,7 @@ namespace DAL.Workflow.Repositories
             catch (Exception exc)
             {
                 SyncLogException syncLogException = new SyncLogException();
-                syncLogException.Exception = exc.Message.ToString();
+                syncLogException.Exception = exc.Message;
                 syncLogException.RequestTypeCode = requestType;
                 syncLogException.RequestId = requestId;
                 syncLogException.CreationDate = DateTime.Now;
@@ -210,7 +210,7 @@ namespace DAL.Workflow.Repositories
             // Only department-approved, unsynced and uncancelled requests are picked, so a request
             // marked synced is never sent twice.
             sql.AppendLine("  where  DepartmentApproval=1  and MainType=0 and WF_MasterRequests.IsSynced=0 and  (Canceled is null or Canceled=0)");
-            sql.AppendLine($"  and CancelRequestNumber is null and WF_MasterRequests.RequestTypeCode={(byte)MainRequestType.RenewContract} ");
+            sql.AppendLine($"  and CancelRequestNumber is null and WF_MasterRequests.RequestTypeCode={MainRequestType.RenewContract} ");
             if (requestId > 0)
                 sql.AppendLine($" and WF_MasterRequests.MasterRequestCode={requestId} ");
             // With the setting on, undocumented renewals wait until they are documented.
@@ -258,7 +258,7 @@ namespace DAL.Workflow.Repositories
                     result1.ContractExpireDateNew = request.ContractToDate;
                     // The history row records whether documentation was required, mirroring the
                     // config flag.
-                    result1.DocumentationDone = TransferContractAfterDocumented == true ? true : false;
+                    result1.DocumentationDone = TransferContractAfterDocumented;
                     result1.MDT = request.MDT;
 
                     string SQLContractsRenewal = @"INSERT INTO dbo.ContractsRenewal
@@ -322,7 +322,7 @@ namespace DAL.Workflow.Repositories
             sql.AppendLine(" FROM dbo.WF_MasterRequests  ");
             sql.AppendLine(" inner join WF_TimeSheetRequestDetail on WF_TimeSheetRequestDetail.MasterRequestCode=WF_MasterRequests.MasterRequestCode  ");
             sql.AppendLine("  where  DepartmentApproval=1  and MainType=0  and WF_MasterRequests.IsSynced=0 and  (Canceled is null or Canceled=0)");
-            sql.AppendLine($"  and CancelRequestNumber is null and WF_MasterRequests.RequestTypeCode={(byte)MainRequestType.TimeSheet} ");
+            sql.AppendLine($"  and CancelRequestNumber is null and WF_MasterRequests.RequestTypeCode={MainRequestType.TimeSheet} ");
             if (requestId > 0)
                 sql.AppendLine($" and WF_MasterRequests.MasterRequestCode={requestId} ");
 
@@ -620,7 +620,7 @@ namespace DAL.Workflow.Repositories
                 var query = " Select ConfigValue from ConfigParameter where configkey=" + "'" +
                             Convert.ToString(ConfigParametersKeys.SyncUsedWebTransaction) + "'";
 
-                isWebTransaction = Convert.ToBoolean(DapperDataLayer.Query<string>(connectionString, query.ToString()).FirstOrDefault());
+                isWebTransaction = Convert.ToBoolean(DapperDataLayer.Query<string>(connectionString, query).FirstOrDefault());
             }
             catch (Exception)
             {
@@ -645,10 +645,9 @@ namespace DAL.Workflow.Repositories
                 return false;
 
             // Get next Serial
-            var nextSerial = GetNextSerial(db, "FixedTransaction");
             // The serial is read and used on the same enlisted connection inside the caller's
             // transaction scope.
-            trans.Serial = nextSerial;
+            trans.Serial = GetNextSerial(db, "FixedTransaction");
             trans.Amount = trans.Amount ?? trans.CurrencyAmount;
 
             // Insert
@@ -709,8 +708,7 @@ namespace DAL.Workflow.Repositories
                 return false;
 
             // احصل على Serial جديد
-            var nextSerial = GetNextSerial(db, "WebTransactions");
-            trans.Serial = nextSerial;
+            trans.Serial = GetNextSerial(db, "WebTransactions");
 
             var rows = db.Execute(@"
         INSERT INTO dbo.WebTransactions 
@@ -751,8 +749,7 @@ namespace DAL.Workflow.Repositories
             if (exists)
                 return false;
 
-            var nextSerial = GetNextSerial(db, "Transactions");
-            trans.Serial = nextSerial;
+            trans.Serial = GetNextSerial(db, "Transactions");
 
             var rows = db.Execute(@"
         INSERT INTO dbo.Transactions 
@@ -836,7 +833,7 @@ namespace DAL.Workflow.Repositories
             monthlyEffects.AddBy = "Web Request";
             monthlyEffects.MDT = DateTime.Now;
             monthlyEffects.CalculateNumber = timeSheetRequest.ClosingNumber;
-            monthlyEffects.CurrencyCode = (int)timeSheetRequest.CurrencyCode;
+            monthlyEffects.CurrencyCode = timeSheetRequest.CurrencyCode;
             return monthlyEffects;
         }
     }
