@@ -28,10 +28,10 @@ namespace BLL.Workflow.AppServices.AdministrativeRequests
         {
 
 
-            using var _LoginR_Repository = GetLogDBRepository<OverTimeRequestGridDto>(out IDbConnection dbConnection);
+            using var logRepository = GetLogDBRepository<OverTimeRequestGridDto>(out IDbConnection dbConnection);
 
             // Authentication is checked before any query is built or run.
-            _LoginR_Repository.Context.CheckAuthentication();
+            logRepository.Context.CheckAuthentication();
 
             using var table_names = new TableNames().CreateDisposable();
 

@@ -185,10 +185,8 @@ namespace DAL.Workflow.Repositories
             sql.AppendLine("VALUES");
             sql.AppendLine("    (@RequestTypeCode, @RequestId, @Exception, @CreationDate)");
 
-            // Despite the variable name, the log row goes to the database behind connectionString,
-            // not the payroll one.
-            using(var payrollDB = new SqlConnection(connectionString))
-                payrollDB.Execute(sql.ToString(), syncLogException);
+            using(var db = new SqlConnection(connectionString))
+                db.Execute(sql.ToString(), syncLogException);
         }
 
         private void SaveRenewContractRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
@@ -242,24 +240,24 @@ namespace DAL.Workflow.Repositories
 
                     // Update Next Record In Table [ContractsRenewal]    
 
-                    var result1 = db.Query<ContractDataModel>("SELECT EmployeeCode,ContractCode,ContractDate ContractFromDateOld,ContractExpireDate ContractToDateOld FROM dbo.Employees  where  EmployeeCode=@EmployeeCode  ",
+                    var contractData = db.Query<ContractDataModel>("SELECT EmployeeCode,ContractCode,ContractDate ContractFromDateOld,ContractExpireDate ContractToDateOld FROM dbo.Employees  where  EmployeeCode=@EmployeeCode  ",
                         new { EmployeeCode = request.EmployeeCode }).FirstOrDefault();
                     // An employee with no row in Employees has no contract to renew; the request
                     // stays unsynced and the remaining requests go on.
-                    if (result1 == null)
+                    if (contractData == null)
                         continue;
 
                     // The next serial is the current maximum plus one, e.g. max 41 gives 42 and an
                     // empty table gives 1.
-                    int intSerial = db.Query<int>("SELECT  isnull(Max(Serial),0) from dbo.ContractsRenewal ").FirstOrDefault();
-                    result1.Serial = intSerial + 1;
-                    result1.ContractCodeNew = request.ContractCode;
-                    result1.ContractDateNew = request.ContractFromDate;
-                    result1.ContractExpireDateNew = request.ContractToDate;
+                    int maxSerial = db.Query<int>("SELECT  isnull(Max(Serial),0) from dbo.ContractsRenewal ").FirstOrDefault();
+                    contractData.Serial = maxSerial + 1;
+                    contractData.ContractCodeNew = request.ContractCode;
+                    contractData.ContractDateNew = request.ContractFromDate;
+                    contractData.ContractExpireDateNew = request.ContractToDate;
                     // The history row records whether documentation was required, mirroring the
                     // config flag.
-                    result1.DocumentationDone = TransferContractAfterDocumented;
-                    result1.MDT = request.MDT;
+                    contractData.DocumentationDone = TransferContractAfterDocumented;
+                    contractData.MDT = request.MDT;
 
                     string SQLContractsRenewal = @"INSERT INTO dbo.ContractsRenewal
                                     (Serial, EmployeeCode, ContractCodeOld, ContractDateOld, ContractExpireDateOld,
@@ -268,7 +266,7 @@ namespace DAL.Workflow.Repositories
                                     (@Serial, @EmployeeCode, @ContractCode, @ContractFromDateOld, @ContractToDateOld,
                                      @ContractCodeNew, @ContractDateNew, @ContractExpireDateNew,@MDT,@DocumentationDone)";
 
-                    result = db.Execute(SQLContractsRenewal, result1);
+                    result = db.Execute(SQLContractsRenewal, contractData);
 
                     // Update Employee Record  
                     string SQLEmployees = @"UPDATE dbo.Employees
@@ -780,7 +778,7 @@ namespace DAL.Workflow.Repositories
         {
             // A missing MainParameters row gives 0, and every day of the month is >= 0, so the
             // period then always moves to the next month.
-            var query =
+            var startDay =
            db.Query<int>(
                "SELECT ParameterValue  from MainParameters where ParameterName=@name",
                new {  name = "Start Period Transaction" }).FirstOrDefault();
@@ -793,7 +791,7 @@ namespace DAL.Workflow.Repositories
                 // From the start day onward the request belongs to the next month. For example,
                 // with a start day of 25, 26 March gives Period 4, while 26 December gives Period
                 // 1 and PYear one higher, because AddMonths rolls the year.
-                if (requestDate.Day >= query)
+                if (requestDate.Day >= startDay)
                 {
                     requestDate = requestDate.AddMonths(1);
                     timeSheetRequest.Period = Convert.ToByte(requestDate.Month);
